@@ -1,0 +1,306 @@
+/*
+ * Defines the card set: a shared base plus one subclass per card. The base names the mod, gives no
+ * art and sets a default theme. Each subclass supplies its own title, description, rarity, theme
+ * and stat lines. Taking or losing any card asks the player's TacoKit to recount. Cards that
+ * change the gun or block do so in SetupCard, and the sauce cards add a bullet component through
+ * one shared prefab. Stat lines are built from literal numbers, and several cards here set nothing
+ * beyond their text.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BepInEx;
+using BepInEx.Configuration;
+using HarmonyLib;
+using Photon.Pun;
+using SquadKits.Burn;
+using SquadKits.Util;
+using UnboundLib;
+using UnboundLib.Cards;
+using UnityEngine;
+
+namespace SquadKits.JalroVia.Cards
+{
+    /// <summary>
+    /// Subclasses override only what differs, so a card without its own GetTheme keeps
+    /// FirepowerYellow.
+    /// </summary>
+    public abstract class TacoCard : CustomCard
+    {
+        private static GameObject saucePrefab;
+
+        public override string GetModName() => "SYLAVIO";
+        protected override GameObject GetCardArt() => null;
+        protected override CardThemeColor.CardThemeColorType GetTheme() => CardThemeColor.CardThemeColorType.FirepowerYellow;
+
+        public override void OnAddCard(Player player, Gun gun, GunAmmo gunAmmo, CharacterData data, HealthHandler health, Gravity gravity, Block block, CharacterStatModifiers characterStats)
+        {
+            // Recount is scheduled by name through Unity's Invoke with no delay instead of being
+            // called directly, so it runs after this callback has returned.
+            player.gameObject.GetOrAdd<TacoKit>().Invoke("Recount", 0f);
+        }
+
+        public override void OnRemoveCard(Player player, Gun gun, GunAmmo gunAmmo, CharacterData data, HealthHandler health, Gravity gravity, Block block, CharacterStatModifiers characterStats)
+        {
+            // On removal the kit is only looked up, not created, so a player without one is
+            // skipped.
+            TacoKit kit = player.GetComponent<TacoKit>();
+            kit?.Invoke("Recount", 0f);
+        }
+
+        /// <summary>
+        /// Builds one display row: the amount text is used exactly as given, and simepleAmount
+        /// stays notAssigned.
+        /// </summary>
+        protected static CardInfoStat Stat(bool positive, string stat, string amount)
+        {
+            return new CardInfoStat
+            {
+                positive = positive,
+                stat = stat,
+                amount = amount,
+                simepleAmount = CardInfoStat.SimpleAmount.notAssigned
+            };
+        }
+
+        // Hot sauce is a projectile component on the gun: objectsToSpawn entries get attached to
+        // every bullet the gun fires.
+        protected static void AddSauceToBullets(Gun gun)
+        {
+            // The prefab is built once and shared by every gun. DontDestroyOnLoad keeps it alive
+            // across scene loads, so entries that point to it stay valid.
+            if (saucePrefab == null)
+            {
+                saucePrefab = new GameObject("SquadKits_HotSauce", typeof(HotSauceHitEffect));
+                UnityEngine.Object.DontDestroyOnLoad(saucePrefab);
+            }
+            // A null array counts as empty. Existing entries are copied, one sauce entry is
+            // appended and the array is replaced, so each call adds one more entry.
+            List<ObjectsToSpawn> spawns = (gun.objectsToSpawn ?? new ObjectsToSpawn[0]).ToList();
+            spawns.Add(new ObjectsToSpawn { AddToProjectile = saucePrefab });
+            gun.objectsToSpawn = spawns.ToArray();
+        }
+    }
+
+    public class HotSaucePacket : TacoCard
+    {
+        protected override string GetTitle() => TacoNames.HotSauce;
+        protected override string GetDescription() => "Every bullet comes extra saucy. Hits set enemies on fire.";
+        protected override CardInfo.Rarity GetRarity() => CardInfo.Rarity.Common;
+
+        public override void SetupCard(CardInfo cardInfo, Gun gun, ApplyCardStats cardStats, CharacterStatModifiers statModifiers, Block block)
+        {
+            AddSauceToBullets(gun);
+            // 0.9 is what the card lists as the -10% damage line.
+            gun.damage = 0.9f;
+        }
+
+        protected override CardInfoStat[] GetStats()
+        {
+            return new CardInfoStat[]
+            {
+                Stat(true, "Burn stacks on hit", "+" + 2),
+                Stat(false, "Damage", "-10%"),
+            };
+        }
+    }
+
+    public class DiabloSauce : TacoCard
+    {
+        protected override string GetTitle() => TacoNames.Diablo;
+        protected override string GetDescription() => "The packet that says \"Are you sure?\" Your burns hit way harder.";
+        protected override CardInfo.Rarity GetRarity() => CardInfo.Rarity.Uncommon;
+        protected override CardThemeColor.CardThemeColorType GetTheme() => CardThemeColor.CardThemeColorType.DestructiveRed;
+
+        public override void SetupCard(CardInfo cardInfo, Gun gun, ApplyCardStats cardStats, CharacterStatModifiers statModifiers, Block block)
+        {
+            AddSauceToBullets(gun);
+            // 1.15 is what the card lists as the -15% attack speed line.
+            gun.attackSpeed = 1.15f;
+        }
+
+        protected override CardInfoStat[] GetStats()
+        {
+            return new CardInfoStat[]
+            {
+                Stat(true, "Burn stacks on hit", "+" + 3),
+                Stat(true, "Burn damage", "+" + 50 + "%"),
+                Stat(false, "Attack speed", "-15%"),
+            };
+        }
+    }
+
+    public class CrunchwrapSupreme : TacoCard
+    {
+        protected override string GetTitle() => TacoNames.Crunchwrap;
+        protected override string GetDescription() => "Burn you deal heals you. Folded with love.";
+        protected override CardInfo.Rarity GetRarity() => CardInfo.Rarity.Uncommon;
+        protected override CardThemeColor.CardThemeColorType GetTheme() => CardThemeColor.CardThemeColorType.NatureBrown;
+
+        public override void SetupCard(CardInfo cardInfo, Gun gun, ApplyCardStats cardStats, CharacterStatModifiers statModifiers, Block block)
+        {
+            // 1.15 matches the card's +15% HP line.
+            statModifiers.health = 1.15f;
+        }
+
+        protected override CardInfoStat[] GetStats()
+        {
+            return new CardInfoStat[]
+            {
+                Stat(true, "Heal from burn dealt", 60 + "%"),
+                Stat(true, "HP", "+15%"),
+            };
+        }
+    }
+
+    /// <summary>
+    /// No SetupCard here, so the card changes no gun, block or stat values. The 6 in the
+    /// description and in the first stat row are separate literals that must be kept equal by hand.
+    /// </summary>
+    public class RingTheBell : TacoCard
+    {
+        protected override string GetTitle() => TacoNames.Bell;
+        protected override string GetDescription() => "Enemies that reach " + 6 + " burn stacks explode, consuming the stacks.";
+        protected override CardInfo.Rarity GetRarity() => CardInfo.Rarity.Rare;
+        protected override CardThemeColor.CardThemeColorType GetTheme() => CardThemeColor.CardThemeColorType.DestructiveRed;
+
+        protected override CardInfoStat[] GetStats()
+        {
+            return new CardInfoStat[]
+            {
+                Stat(true, "Detonate at", 6 + " stacks"),
+                Stat(true, "Damage per stack", "" + 7),
+            };
+        }
+    }
+
+    /// <summary>
+    /// The 34% threshold, the 60% heal and the 18 s cooldown exist here only as display text.
+    /// </summary>
+    public class Fourthmeal : TacoCard
+    {
+        protected override string GetTitle() => TacoNames.Fourthmeal;
+        protected override string GetDescription() => "The meal between dinner and breakfast. When you drop low, eat a huge heal all at once.";
+        protected override CardInfo.Rarity GetRarity() => CardInfo.Rarity.Uncommon;
+        protected override CardThemeColor.CardThemeColorType GetTheme() => CardThemeColor.CardThemeColorType.DefensiveBlue;
+
+        protected override CardInfoStat[] GetStats()
+        {
+            return new CardInfoStat[]
+            {
+                Stat(true, "Heal below " + 34 + "% HP", "+" + 60 + "% HP"),
+                Stat(false, "Cooldown", 18 + "s"),
+            };
+        }
+    }
+
+    /// <summary>
+    /// Sets no values in this class; the 35 damage, 10% HP and 3 stacks appear only in its stat
+    /// lines.
+    /// </summary>
+    public class LiveMas : TacoCard
+    {
+        protected override string GetTitle() => TacoNames.LiveMas;
+        protected override string GetDescription() => "Blocking burns you and blows up everything around you.";
+        protected override CardInfo.Rarity GetRarity() => CardInfo.Rarity.Uncommon;
+        protected override CardThemeColor.CardThemeColorType GetTheme() => CardThemeColor.CardThemeColorType.DestructiveRed;
+
+        protected override CardInfoStat[] GetStats()
+        {
+            return new CardInfoStat[]
+            {
+                Stat(true, "Block explosion", "" + 35 + " dmg"),
+                Stat(false, "Self damage on block", 10 + "% HP"),
+                Stat(false, "Ignite yourself", 3 + " stacks"),
+            };
+        }
+    }
+
+    /// <summary>
+    /// Only a stat line and a theme here; the 50% speed figure is text.
+    /// </summary>
+    public class RunForTheBorder : TacoCard
+    {
+        protected override string GetTitle() => TacoNames.RunBorder;
+        protected override string GetDescription() => "Being on fire is a great motivator. Move faster while burning.";
+        protected override CardInfo.Rarity GetRarity() => CardInfo.Rarity.Common;
+        protected override CardThemeColor.CardThemeColorType GetTheme() => CardThemeColor.CardThemeColorType.TechWhite;
+
+        protected override CardInfoStat[] GetStats()
+        {
+            return new CardInfoStat[]
+            {
+                Stat(true, "Speed while burning", "+" + 50 + "%"),
+            };
+        }
+    }
+
+    /// <summary>
+    /// Display only here: the 5% HP/s regen and the -50% self-burn appear as stat text.
+    /// </summary>
+    public class FireRoasted : TacoCard
+    {
+        protected override string GetTitle() => TacoNames.FireRoasted;
+        protected override string GetDescription() => "Regenerate while burning. Your own flames hurt you less.";
+        protected override CardInfo.Rarity GetRarity() => CardInfo.Rarity.Uncommon;
+        protected override CardThemeColor.CardThemeColorType GetTheme() => CardThemeColor.CardThemeColorType.NatureBrown;
+
+        protected override CardInfoStat[] GetStats()
+        {
+            return new CardInfoStat[]
+            {
+                Stat(true, "Regen while burning", 5 + "% HP/s"),
+                Stat(true, "Self-burn damage", "-50%"),
+            };
+        }
+    }
+
+    public class SayCheese : TacoCard
+    {
+        protected override string GetTitle() => TacoNames.SayCheese;
+        protected override string GetDescription() =>
+            "Blocking snaps a camera flash that coats nearby enemies in fiery nacho cheese, slowing and burning them.";
+        protected override CardInfo.Rarity GetRarity() => CardInfo.Rarity.Rare;
+        protected override CardThemeColor.CardThemeColorType GetTheme() => CardThemeColor.CardThemeColorType.MagicPink;
+
+        public override void SetupCard(CardInfo cardInfo, Gun gun, ApplyCardStats cardStats, CharacterStatModifiers statModifiers, Block block)
+        {
+            // 0.25 matches the card's +0.25s block cooldown line.
+            block.cdAdd = 0.25f;
+        }
+
+        protected override CardInfoStat[] GetStats()
+        {
+            return new CardInfoStat[]
+            {
+                Stat(true, "Flash slow", 50 + "% for " + 3 + "s"),
+                Stat(true, "Nacho burn", "+" + 4 + " stacks"),
+                Stat(false, "Block cooldown", "+0.25s"),
+            };
+        }
+    }
+
+    public class VolcanoTaco : TacoCard
+    {
+        protected override string GetTitle() => TacoNames.Volcano;
+        protected override string GetDescription() => "Blocking erupts, launching lava bombs that explode and ignite.";
+        protected override CardInfo.Rarity GetRarity() => CardInfo.Rarity.Rare;
+        protected override CardThemeColor.CardThemeColorType GetTheme() => CardThemeColor.CardThemeColorType.DestructiveRed;
+
+        public override void SetupCard(CardInfo cardInfo, Gun gun, ApplyCardStats cardStats, CharacterStatModifiers statModifiers, Block block)
+        {
+            // 0.5 matches the card's +0.5s block cooldown line, double the cheese card's.
+            block.cdAdd = 0.5f;
+        }
+
+        protected override CardInfoStat[] GetStats()
+        {
+            return new CardInfoStat[]
+            {
+                Stat(true, "Lava bombs on block", "" + 5),
+                Stat(true, "Bomb damage", "" + 22),
+                Stat(false, "Block cooldown", "+0.5s"),
+            };
+        }
+    }
+}
