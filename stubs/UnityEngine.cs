@@ -142,6 +142,12 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>Every live component of type T.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Component
+        {
+            return Engine.live.SelectMany(g => g.components).OfType<T>().ToArray();
+        }
+
         /// <summary>A new object under the parent with the original's components and their
         /// fields (not its children).</summary>
         public static GameObject Instantiate(GameObject original, Transform parent)
