@@ -175,7 +175,7 @@ namespace SquadKits.JalroVia.Cards
     }
 
     /// <summary>
-    /// The 34% threshold, the 60% heal and the 18 s cooldown exist here only as display text.
+    /// The 35% threshold, the 60% heal and the 18 s cooldown exist here only as display text.
     /// </summary>
     public class Fourthmeal : TacoCard
     {
@@ -188,7 +188,7 @@ namespace SquadKits.JalroVia.Cards
         {
             return new CardInfoStat[]
             {
-                Stat(true, "Heal below " + 34 + "% HP", "+" + 60 + "% HP"),
+                Stat(true, "Heal below " + 35 + "% HP", "+" + 60 + "% HP"),
                 Stat(false, "Cooldown", 18 + "s"),
             };
         }
@@ -236,7 +236,7 @@ namespace SquadKits.JalroVia.Cards
     }
 
     /// <summary>
-    /// Display only here: the 5% HP/s regen and the -50% self-burn appear as stat text.
+    /// Display only here: the 6% HP/s regen and the -50% self-burn appear as stat text.
     /// </summary>
     public class FireRoasted : TacoCard
     {
@@ -249,7 +249,7 @@ namespace SquadKits.JalroVia.Cards
         {
             return new CardInfoStat[]
             {
-                Stat(true, "Regen while burning", 5 + "% HP/s"),
+                Stat(true, "Regen while burning", 6 + "% HP/s"),
                 Stat(true, "Self-burn damage", "-50%"),
             };
         }
