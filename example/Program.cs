@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using BepInEx;
+using SquadKits.Burn;
 using UnboundLib.Cards;
 using UnboundLib.GameModes;
 using UnityEngine;
@@ -81,7 +82,8 @@ namespace SquadKits.Example
             }
             else if (words[0] == "wait" && words.Length == 2 && float.TryParse(words[1], out float seconds))
             {
-                for (int i = 1; i < Mathf.Max(1, (int)Math.Round(seconds / Frame)); i++)
+                // The frame after every step is the last of these.
+                for (int i = 1; i < Math.Round(seconds / Frame); i++)
                 {
                     Engine.Step(Frame);
                 }
@@ -114,8 +116,8 @@ namespace SquadKits.Example
         {
             foreach (Player p in players)
             {
-                Burn.BurnStatus burn = p.GetComponent<Burn.BurnStatus>();
-                Burn.CheeseCoated cheese = p.GetComponent<Burn.CheeseCoated>();
+                BurnStatus burn = p.GetComponent<BurnStatus>();
+                CheeseCoated cheese = p.GetComponent<CheeseCoated>();
                 Console.WriteLine(string.Format(
                     "P{0} team {1} hp {2:0.0}/{3:0.0} {4} burn {5} cheese {6} speed {7:0.00} damage {8:0.00} " +
                     "attack speed {9:0.00} cdAdd {10:0.00}",
