@@ -19,7 +19,7 @@ namespace SquadKits.Example
     public static class Program
     {
         private const float Frame = 1f / 50f;
-        private static readonly string[] PlayerSteps = { "pick", "lose", "shoot", "block", "hurt" };
+        private static readonly string[] playerSteps = { "pick", "lose", "shoot", "block", "hurt" };
         private static readonly List<Player> players = new List<Player>();
 
         public static void Main(string[] args)
@@ -51,7 +51,7 @@ namespace SquadKits.Example
                 n < players.Count ? players[n] : null;
             string rest = string.Join(" ", words.Skip(2));
             CardInfo card = CustomCard.cards.FirstOrDefault(c => c.cardName == rest);
-            if (PlayerSteps.Contains(words[0]) && player == null)
+            if (playerSteps.Contains(words[0]) && player == null)
             {
                 Console.WriteLine("unknown player: " + (words.Length > 1 ? words[1] : ""));
             }
