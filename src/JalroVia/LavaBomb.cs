@@ -56,7 +56,7 @@ namespace SquadKits.JalroVia
             transform.localScale = Vector3.one * 0.7f;
 
             trail = gameObject.AddComponent<TrailRenderer>();
-            trail.material = new Material(Shader.Find("Sprites/Default"));
+            trail.material = Fx.Mat;
             trail.time = 0.25f;
             trail.startWidth = 0.5f;
             trail.endWidth = 0f;

@@ -22,7 +22,7 @@ namespace SquadKits.Util
         /// <summary>
         /// Created lazily and cached, so every ring shares one Sprites/Default material.
         /// </summary>
-        private static Material Mat
+        public static Material Mat
         {
             get
             {
