@@ -152,16 +152,16 @@ namespace SquadKits.JalroVia
             {
                 switch (card.cardName)
                 {
-                    case "Hot Sauce Packet": HotSauce++; break;
-                    case "Diablo Sauce": Diablo++; break;
-                    case "Crunchwrap Supreme": Crunchwrap++; break;
-                    case "Ring The Bell": Bell++; break;
-                    case "Fourthmeal": Fourthmeal++; break;
-                    case "Live Mas": LiveMas++; break;
-                    case "Run For The Border": RunBorder++; break;
-                    case "Fire Roasted": FireRoasted++; break;
-                    case "Say Cheese!": SayCheese++; break;
-                    case "Volcano Taco": Volcano++; break;
+                    case TacoNames.HotSauce: HotSauce++; break;
+                    case TacoNames.Diablo: Diablo++; break;
+                    case TacoNames.Crunchwrap: Crunchwrap++; break;
+                    case TacoNames.Bell: Bell++; break;
+                    case TacoNames.Fourthmeal: Fourthmeal++; break;
+                    case TacoNames.LiveMas: LiveMas++; break;
+                    case TacoNames.RunBorder: RunBorder++; break;
+                    case TacoNames.FireRoasted: FireRoasted++; break;
+                    case TacoNames.SayCheese: SayCheese++; break;
+                    case TacoNames.Volcano: Volcano++; break;
                     default: break;
                 }
             }

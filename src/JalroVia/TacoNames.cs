@@ -1,6 +1,6 @@
 /*
- * Keeps the card titles as constants, so each card's GetTitle returns a string defined in one
- * place.
+ * Keeps the card titles as constants, so each card's GetTitle and TacoKit's Recount use a string
+ * defined in one place.
  */
 using BepInEx;
 using BepInEx.Configuration;
