@@ -103,12 +103,10 @@ namespace SquadKits.JalroVia
 
             if (touchedGround || touchedEnemy || t >= Fuse)
             {
-                Boom.At(transform.position, VolcanoRadius, damage, owner,
+                Boom.At(transform.position, TacoKit.VolcanoBombRadius, damage, owner,
                     hurtSource: false, burnStacks: 2, knockback: 2500f);
                 Destroy(gameObject);
             }
         }
-
-        private static float VolcanoRadius { get { return 2.8f; } }
     }
 }
