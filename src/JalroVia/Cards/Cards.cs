@@ -3,8 +3,8 @@
  * art and sets a default theme. Each subclass supplies its own title, description, rarity, theme
  * and stat lines. Taking or losing any card asks the player's TacoKit to recount. Cards that
  * change the gun or block do so in SetupCard, and the sauce cards add a bullet component through
- * one shared prefab. Stat lines are built from literal numbers, and several cards here set nothing
- * beyond their text.
+ * one shared prefab. Stat lines read TacoKit's constants where those hold the number shown, and
+ * several cards here set nothing beyond their text.
  */
 using System;
 using System.Collections.Generic;
@@ -99,7 +99,7 @@ namespace SquadKits.JalroVia.Cards
         {
             return new CardInfoStat[]
             {
-                Stat(true, "Burn stacks on hit", "+" + 2),
+                Stat(true, "Burn stacks on hit", "+" + TacoKit.StacksPerHotSauce),
                 Stat(false, "Damage", "-10%"),
             };
         }
@@ -123,7 +123,7 @@ namespace SquadKits.JalroVia.Cards
         {
             return new CardInfoStat[]
             {
-                Stat(true, "Burn stacks on hit", "+" + 3),
+                Stat(true, "Burn stacks on hit", "+" + TacoKit.StacksPerDiablo),
                 Stat(true, "Burn damage", "+" + 50 + "%"),
                 Stat(false, "Attack speed", "-15%"),
             };
@@ -154,13 +154,13 @@ namespace SquadKits.JalroVia.Cards
     }
 
     /// <summary>
-    /// No SetupCard here, so the card changes no gun, block or stat values. The 6 in the
-    /// description and in the first stat row are separate literals that must be kept equal by hand.
+    /// No SetupCard here, so the card changes no gun, block or stat values. The description and
+    /// the first stat row both show TacoKit.BellThreshold.
     /// </summary>
     public class RingTheBell : TacoCard
     {
         protected override string GetTitle() => TacoNames.Bell;
-        protected override string GetDescription() => "Enemies that reach " + 6 + " burn stacks explode, consuming the stacks.";
+        protected override string GetDescription() => "Enemies that reach " + TacoKit.BellThreshold + " burn stacks explode, consuming the stacks.";
         protected override CardInfo.Rarity GetRarity() => CardInfo.Rarity.Rare;
         protected override CardThemeColor.CardThemeColorType GetTheme() => CardThemeColor.CardThemeColorType.DestructiveRed;
 
@@ -168,8 +168,8 @@ namespace SquadKits.JalroVia.Cards
         {
             return new CardInfoStat[]
             {
-                Stat(true, "Detonate at", 6 + " stacks"),
-                Stat(true, "Damage per stack", "" + 7),
+                Stat(true, "Detonate at", TacoKit.BellThreshold + " stacks"),
+                Stat(true, "Damage per stack", "" + TacoKit.BellDamagePerStack),
             };
         }
     }
@@ -189,7 +189,7 @@ namespace SquadKits.JalroVia.Cards
             return new CardInfoStat[]
             {
                 Stat(true, "Heal below " + 35 + "% HP", "+" + 60 + "% HP"),
-                Stat(false, "Cooldown", 18 + "s"),
+                Stat(false, "Cooldown", TacoKit.FourthmealCooldown + "s"),
             };
         }
     }
@@ -209,9 +209,9 @@ namespace SquadKits.JalroVia.Cards
         {
             return new CardInfoStat[]
             {
-                Stat(true, "Block explosion", "" + 35 + " dmg"),
+                Stat(true, "Block explosion", "" + TacoKit.LiveMasDamage + " dmg"),
                 Stat(false, "Self damage on block", 10 + "% HP"),
-                Stat(false, "Ignite yourself", 3 + " stacks"),
+                Stat(false, "Ignite yourself", TacoKit.LiveMasSelfBurn + " stacks"),
             };
         }
     }
@@ -273,8 +273,8 @@ namespace SquadKits.JalroVia.Cards
         {
             return new CardInfoStat[]
             {
-                Stat(true, "Flash slow", 50 + "% for " + 3 + "s"),
-                Stat(true, "Nacho burn", "+" + 4 + " stacks"),
+                Stat(true, "Flash slow", 50 + "% for " + TacoKit.CheeseDuration + "s"),
+                Stat(true, "Nacho burn", "+" + TacoKit.CheeseBurn + " stacks"),
                 Stat(false, "Block cooldown", "+0.25s"),
             };
         }
@@ -297,8 +297,8 @@ namespace SquadKits.JalroVia.Cards
         {
             return new CardInfoStat[]
             {
-                Stat(true, "Lava bombs on block", "" + 5),
-                Stat(true, "Bomb damage", "" + 22),
+                Stat(true, "Lava bombs on block", "" + TacoKit.VolcanoBombs),
+                Stat(true, "Bomb damage", "" + TacoKit.VolcanoBombDamage),
                 Stat(false, "Block cooldown", "+0.5s"),
             };
         }
