@@ -5,16 +5,13 @@
  * one handler. It walks every player and clears their burn, cheese slow and kit round state where
  * those components exist.
  */
-using System;
 using System.Collections;
 using BepInEx;
 using HarmonyLib;
 using SquadKits.JalroVia.Cards;
 using SquadKits.Burn;
-using UnboundLib;
 using UnboundLib.Cards;
 using UnboundLib.GameModes;
-using UnityEngine;
 
 namespace SquadKits
 {

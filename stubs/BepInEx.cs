@@ -41,11 +41,3 @@ namespace BepInEx
         }
     }
 }
-
-namespace BepInEx.Configuration
-{
-    /// <summary>src/ only imports this namespace.</summary>
-    public class ConfigFile
-    {
-    }
-}

@@ -6,7 +6,6 @@
  * Consume and Clear both empty the stacks, but only Clear also forgets the source and hides the
  * sprite.
  */
-using System.Linq;
 using SquadKits.JalroVia;
 using SquadKits.Util;
 using UnityEngine;

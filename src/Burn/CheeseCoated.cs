@@ -3,7 +3,6 @@
  * every new coat into one component. SetMult keeps movementSpeed at its uncoated value times the
  * single current multiplier. Clear and OnDestroy set that multiplier back to 1.
  */
-using System.Linq;
 using SquadKits.Util;
 using UnityEngine;
 

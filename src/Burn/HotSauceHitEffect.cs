@@ -4,7 +4,6 @@
  * projectile's other hit effects still run.
  */
 using SquadKits.JalroVia;
-using UnityEngine;
 
 namespace SquadKits.Burn
 {

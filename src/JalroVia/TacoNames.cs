@@ -2,16 +2,6 @@
  * Keeps the card titles as constants, so each card's GetTitle and TacoKit's Recount use a string
  * defined in one place.
  */
-using BepInEx;
-using BepInEx.Configuration;
-using HarmonyLib;
-using Photon.Pun;
-using SquadKits.JalroVia.Cards;
-using SquadKits.Burn;
-using SquadKits.Util;
-using UnboundLib;
-using UnityEngine;
-
 namespace SquadKits.JalroVia
 {
     public static class TacoNames

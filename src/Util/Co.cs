@@ -3,7 +3,6 @@
  * that component.
  */
 using System.Collections;
-using UnityEngine;
 
 namespace SquadKits.Util
 {

@@ -4,7 +4,6 @@
  * healing locally. A source of -1 encodes null, which Find turns back into null.
  */
 using SquadKits.Burn;
-using SquadKits.Util;
 using UnboundLib;
 using UnboundLib.Networking;
 using UnityEngine;

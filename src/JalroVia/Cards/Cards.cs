@@ -6,16 +6,10 @@
  * one shared prefab. Stat lines read TacoKit's constants where those hold the number shown, and
  * several cards here set nothing beyond their text.
  */
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using BepInEx;
-using BepInEx.Configuration;
-using HarmonyLib;
-using Photon.Pun;
 using SquadKits.Burn;
 using SquadKits.Util;
-using UnboundLib;
 using UnboundLib.Cards;
 using UnityEngine;
 
